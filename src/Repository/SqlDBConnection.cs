@@ -1,0 +1,9 @@
+namespace CMServiceTradeIndiaMart.Repository
+{
+    /// <summary>
+    /// The repository's connection context; BLLGlobal only constructs it.
+    /// </summary>
+    public class SqlDBConnection
+    {
+    }
+}
