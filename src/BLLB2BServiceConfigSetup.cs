@@ -480,9 +480,8 @@ namespace CmServiceTradeIndiaMart.BLL
                                         helper.WriteLog(" dtTradeIndia Trade India:" + dtTradeIndia.Rows.Count, InquiryFor, munimConfigPath, DataBases, IsWriteLog);
                                     }
 
-                                    // Takes dtTradeIndia's schema only when no response table
-                                    // exists yet.
-                                    if (dtResponse == null)
+                                    // The first day's result gives dtResponse its columns.
+                                    if (dtResponse != null && dtResponse.Columns.Count == 0)
                                     {
                                         dtResponse = dtTradeIndia.Clone();
                                     }
