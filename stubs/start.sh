@@ -2,7 +2,8 @@
 # Prepares this machine for the service and its tests, idempotently: installs Mono and PostgreSQL when
 # missing, starts the cluster, creates login sa and the databases master, MunimMaster and Company01
 # afresh (stubs/SqlServer/tsql.sql, stubs/Host/schema.sql), (re)starts the SQL Server stand-in on
-# 127.0.0.1:1433 and points the Mono registry value MunimConfiguration at stubs/Host/config.
+# 127.0.0.1:1433 and the portal stand-in on 127.0.0.1:8089, and points the Mono registry value
+# MunimConfiguration at stubs/Host/config.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 root=$(pwd)
@@ -32,12 +33,13 @@ start_server() {
   local project=$1 port=$2 pidfile=/tmp/cmservice-$1.pid
   [ -f "$pidfile" ] && kill "$(cat "$pidfile")" 2>/dev/null && sleep 1
   dotnet build "stubs/$project" -v q -nologo >/tmp/cmservice-$project-build.log
-  nohup dotnet "stubs/$project/bin/Debug/net10.0/$project.dll" >/tmp/cmservice-$project.log 2>&1 &
+  nohup dotnet "stubs/$project/bin/Debug/net10.0/$project.dll" "stubs/$project" >/tmp/cmservice-$project.log 2>&1 &
   echo $! >"$pidfile"
   for _ in $(seq 60); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && return; sleep 1; done
   echo "stand-in $project did not open port $port" >&2; exit 1
 }
 start_server SqlServer 1433
+start_server Portals 8089
 
 # HKEY_CURRENT_USER\Software\VB and VBA Program Settings\Munim, MunimConfiguration
 csharp -e "Microsoft.Win32.Registry.SetValue(@\"HKEY_CURRENT_USER\Software\VB and VBA Program Settings\Munim\", \"MunimConfiguration\", @\"$root/stubs/Host/config\");" >/dev/null

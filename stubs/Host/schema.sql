@@ -26,9 +26,7 @@ CREATE TABLE GodownMasterAPIDetail (
     BranchGodownMasterId numeric(18,0) NOT NULL,
     APIURL varchar(500) NOT NULL
 );
-CREATE SEQUENCE GodownMasterAPIDetailFieldMapping_seq;
 CREATE TABLE GodownMasterAPIDetailFieldMapping (
-    GodownMasterAPIDetailFieldMappingId numeric(18,0) PRIMARY KEY DEFAULT nextval('GodownMasterAPIDetailFieldMapping_seq'),
     GodownMasterAPIDetailId numeric(18,0) NOT NULL REFERENCES GodownMasterAPIDetail,
     APIDetailFieldName varchar(100) NOT NULL,
     GridFieldName varchar(100) NOT NULL
@@ -51,9 +49,8 @@ CREATE TABLE GridSchemaDetails (
     Precision integer NOT NULL DEFAULT 0,
     Mandatory integer NOT NULL DEFAULT 0
 );
-CREATE SEQUENCE SalesInquiry_seq;
 CREATE TABLE SalesInquiry (
-    SalesInquiryId numeric(18,0) PRIMARY KEY DEFAULT nextval('SalesInquiry_seq'),
+    SalesInquiryId numeric(18,0) PRIMARY KEY,
     DocumentNo varchar(30) NOT NULL,
     DocumentDate timestamp NOT NULL,
     CompanyMasterid numeric(18,0),
@@ -62,9 +59,8 @@ CREATE TABLE SalesInquiry (
     CategoryMasterId numeric(18,0),
     PartyAccountMasterId numeric(18,0)
 );
-CREATE SEQUENCE SalesInquiryDetails_seq;
 CREATE TABLE SalesInquiryDetails (
-    SalesInquiryDetailsId numeric(18,0) PRIMARY KEY DEFAULT nextval('SalesInquiryDetails_seq'),
+    SalesInquiryDetailsId numeric(18,0) PRIMARY KEY,
     SalesInquiryId numeric(18,0) NOT NULL REFERENCES SalesInquiry,
     SerialNo integer,
     ItemCode varchar(50),
@@ -142,7 +138,7 @@ INSERT INTO GridSchemaDetails (CaptionSetId, TableName, FieldName, FieldType, Pr
     (205, 'SalesInquiryDetails', 'UDF_Message_205', 'varchar', 200, 0);
 
 -- An inquiry entered by hand, with no API detail.
-INSERT INTO SalesInquiry (DocumentNo, DocumentDate, CompanyMasterid, BranchGodownMasterId, DivisionMasterId, CategoryMasterId, PartyAccountMasterId)
-    VALUES ('SI/1', '2026-11-20', 1, 1, 1, 1, 3);
-INSERT INTO SalesInquiryDetails (SalesInquiryId, SerialNo, ItemCode, ItemName, Quantity, Remarks)
-    VALUES (1, 1, 'ITEM-1', 'Steel pipe', 10, 'Entered by hand');
+INSERT INTO SalesInquiry (SalesInquiryId, DocumentNo, DocumentDate, CompanyMasterid, BranchGodownMasterId, DivisionMasterId, CategoryMasterId, PartyAccountMasterId)
+    VALUES (1, 'SI/1', '2026-11-20', 1, 1, 1, 1, 3);
+INSERT INTO SalesInquiryDetails (SalesInquiryDetailsId, SalesInquiryId, SerialNo, ItemCode, ItemName, Quantity, Remarks)
+    VALUES (1, 1, 1, 'ITEM-1', 'Steel pipe', 10, 'Entered by hand');

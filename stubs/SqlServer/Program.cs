@@ -10,9 +10,9 @@ namespace SqlServerStandIn;
 
 static class Program
 {
-    static async Task Main(string[] args)
+    static async Task Main()
     {
-        var listener = new TcpListener(IPAddress.Loopback, args.Length > 0 ? int.Parse(args[0]) : 1433);
+        var listener = new TcpListener(IPAddress.Loopback, 1433);
         listener.Start();
         Console.WriteLine("SQL Server stand-in listening on " + listener.LocalEndpoint);
         while (true)
