@@ -30,11 +30,10 @@ PGPASSWORD=$sa_password psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U sa -d master 
 
 # The stand-in servers, each started anew in the background; wait until its port answers.
 start_server() {
-  local project=$1 port=$2 pidfile=/tmp/cmservice-$1.pid
-  [ -f "$pidfile" ] && kill "$(cat "$pidfile")" 2>/dev/null && sleep 1
-  dotnet build "stubs/$project" -v q -nologo >/tmp/cmservice-$project-build.log
+  local project=$1 port=$2
+  pkill -f "net10.0/$project.dll" && sleep 1
+  dotnet build "stubs/$project" -v q -nologo >/tmp/cmservice-$project-build.log || { cat /tmp/cmservice-$project-build.log; exit 1; }
   nohup dotnet "stubs/$project/bin/Debug/net10.0/$project.dll" "stubs/$project" >/tmp/cmservice-$project.log 2>&1 &
-  echo $! >"$pidfile"
   for _ in $(seq 60); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && return; sleep 1; done
   echo "stand-in $project did not open port $port" >&2; exit 1
 }
