@@ -11,10 +11,10 @@ namespace VellaNo.Business.Logic
     {
         static readonly string[] DetailColumns = { "SerialNo", "ItemCode", "ItemName", "Quantity", "Remarks", "APIUniqueId", "GodownMasterAPIDetailId" };
 
-        /// <summary>The scalar of SELECT fields FROM from WHERE where, as the caller writes them.</summary>
+        /// <summary>The scalar of SELECT [DISTINCT] fields FROM from WHERE where, as the caller writes them.</summary>
         public static object GetFieldValue(string fields, string from, string where, bool isDistinct, string[] sessionDetails)
         {
-            return Database.Scalar("SELECT " + fields + " FROM " + from + " WHERE " + where);
+            return Database.Scalar("SELECT " + (isDistinct ? "DISTINCT " : "") + fields + " FROM " + from + " WHERE " + where);
         }
 
         /// <summary>For Query, the scalar of sql as text, or null when it gives no row.</summary>
@@ -24,6 +24,7 @@ namespace VellaNo.Business.Logic
             return value == null || value == DBNull.Value ? null : value.ToString();
         }
 
+        /// <summary>The schema rows of every grid of the caption set; the service asks with gridId 0.</summary>
         public static DataTable GetGridSchemaDetailsAll(short captionSetId, short gridId, string[] sessionDetails)
         {
             return Database.Table("SELECT TableName, FieldName, FieldType, Precision, Mandatory FROM GridSchemaDetails WHERE CaptionSetId = @CaptionSetId",
@@ -32,7 +33,7 @@ namespace VellaNo.Business.Logic
 
         /// <summary>
         /// Three tables as the host gives them; this stand-in fills only the third, the grid's
-        /// columns (FieldName, FieldType), which is the one that the service reads.
+        /// columns (FieldName, FieldType) with its UDF_ fields, which is the one that the service reads.
         /// </summary>
         public static DataSet GetGridSchemaDetails(short captionSetId, string tableName, bool isUDF, string[] sessionDetails)
         {
