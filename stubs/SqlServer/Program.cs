@@ -135,7 +135,7 @@ class TdsSession(TcpClient client)
         }
         catch (Exception ex)
         {
-            Send([.. Error(18456, 14, "Login failed for user '" + user + "'. " + ex.Message), .. Done(0xFD, 0x0002, 0)]);
+            SendError(18456, 14, "Login failed for user '" + user + "'. " + ex.Message);
             return false;
         }
 
@@ -166,7 +166,7 @@ class TdsSession(TcpClient client)
         int nameLength = r.UShort();
         if (nameLength != 0xFFFF || r.UShort() != 10)
         {
-            Send([.. Error(2812, 16, "Only sp_executesql is supported."), .. Done(0xFD, 0x0002, 0)]);
+            SendError(2812, 16, "Only sp_executesql is supported.");
             return;
         }
         r.UShort();
@@ -211,7 +211,7 @@ class TdsSession(TcpClient client)
         }
         catch (Exception ex) when (ex is NpgsqlException or InvalidOperationException or NotSupportedException or InvalidCastException)
         {
-            Send([.. Error(50000, 16, ex is PostgresException pg ? pg.MessageText : ex.Message), .. Done(0xFD, 0x0002, 0)]);
+            SendError(50000, 16, ex is PostgresException pg ? pg.MessageText : ex.Message);
             return;
         }
         if (rpc)
@@ -237,14 +237,15 @@ class TdsSession(TcpClient client)
         return w.ToArray();
     }
 
-    static byte[] Error(int number, byte severity, string message)
+    /// <summary>An ERROR token and a DONE that marks the error: SqlClient throws SqlException.</summary>
+    void SendError(int number, byte severity, string message)
     {
         var w = new TdsWriter();
         w.Token(0xAA, w =>
         {
             w.Int(number); w.Byte(1); w.Byte(severity); w.UsVarChar(message); w.BVarChar("SQL Server stand-in"); w.BVarChar(""); w.Int(1);
         });
-        return w.ToArray();
+        Send([.. w.ToArray(), .. Done(0xFD, 0x0002, 0)]);
     }
 
     #endregion

@@ -22,7 +22,7 @@ namespace VellaNo.Business.Logic
             {
                 return Validation((string)answer["MESSAGE"] ?? answer.ToString());
             }
-            return Leads(((JArray)answer["RESPONSE"]).Children<JObject>().Select(l => l.Properties().Select(p => new KeyValuePair<string, string>(p.Name, Text(p.Value)))));
+            return Leads(((JArray)answer["RESPONSE"]).Children<JObject>());
         }
 
         /// <summary>TradeIndia: an array of leads, or an error object.</summary>
@@ -33,7 +33,7 @@ namespace VellaNo.Business.Logic
             {
                 return Validation((string)answer["error"] ?? (string)answer["message"] ?? answer.ToString());
             }
-            return Leads(answer.Children<JObject>().Select(l => l.Properties().Select(p => new KeyValuePair<string, string>(p.Name, Text(p.Value)))));
+            return Leads(answer.Children<JObject>());
         }
 
         /// <summary>The leads of the XML file named by the uri's part before '?': an element per lead.</summary>
@@ -51,6 +51,11 @@ namespace VellaNo.Business.Logic
             {
                 return client.DownloadString(uri);
             }
+        }
+
+        static DataTable Leads(IEnumerable<JObject> leads)
+        {
+            return Leads(leads.Select(l => l.Properties().Select(p => new KeyValuePair<string, string>(p.Name, Text(p.Value)))));
         }
 
         static string Text(JToken value)
