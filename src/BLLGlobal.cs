@@ -88,6 +88,7 @@ namespace CmServiceTradeIndiaMart.BLL
             }
             catch (Exception ex)
             {
+                throw;
             }
             return dt;
         }
