@@ -1051,8 +1051,17 @@ namespace CmServiceTradeIndiaMart.BLL
 
                                 // One call saves the setup row as the header together with every
                                 // built detail row.
-                                DataTable dt1 = (DataTable)bllGlobal.GetBLLObject("VellaNo.Business.Logic.BLLGlobalFunction", ConnectionString, ref ErrorInfo).InvokeMember("ServiceSalesInquiryInsertUpdate", BindingFlags.InvokeMethod, Type.DefaultBinder, "", new object[] { dtHeader, dtGridSchemaDetails, ErrorInfo });
-                                bllGlobal.ReleaseCMRequestSession(ErrorInfo);
+                                DataTable dt1 = new DataTable();
+                                try
+                                {
+                                    dt1 = (DataTable)bllGlobal.GetBLLObject("VellaNo.Business.Logic.BLLGlobalFunction", ConnectionString, ref ErrorInfo).InvokeMember("ServiceSalesInquiryInsertUpdate", BindingFlags.InvokeMethod, Type.DefaultBinder, "", new object[] { dtHeader, dtGridSchemaDetails, ErrorInfo });
+                                    bllGlobal.ReleaseCMRequestSession(ErrorInfo);
+                                }
+                                catch
+                                {
+                                    bllGlobal.ReleaseCMRequestSession(ErrorInfo);
+                                    throw;
+                                }
                                 helper.WriteLog("Time :" + DateTime.Now.ToString() + " MbileSuccessRecord" + dt1.Rows.Count, InquiryFor, munimConfigPath, DataBases, IsWriteLog); 
                                 if (dt1 != null && dt1.Rows.Count > 0)
                                 {
