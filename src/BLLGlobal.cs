@@ -106,8 +106,8 @@ namespace CmServiceTradeIndiaMart.BLL
                 helper.WriteLog("Service start Registry....", "TradeIndiaMart", "E:\\Common Shared\\Munim CFG", "MunimMaster", IsWriteLog);
                 try
                 {
-                    RegistryKey rk = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
-                    RegistryKey test = rk.OpenSubKey("SOFTWARE\\VB and VBA Program Settings\\Munim");
+                    using RegistryKey rk = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
+                    using RegistryKey test = rk.OpenSubKey("SOFTWARE\\VB and VBA Program Settings\\Munim");
                     foreach (string valueName in test.GetValueNames())
                     {
                         if (valueName.Contains("MunimConfiguration"))
