@@ -119,7 +119,7 @@ namespace CmServiceTradeIndiaMart.BLL
             catch (Exception ex)
             {
                 helper.WriteLog(" TrackTradeIndiaMart execption " + ex.Message.ToString(), InquiryFor, munimConfigPath, DataBases, IsWriteLog);
-                helper.WriteLog(" TrackTradeIndiaMart Inner execption " + ex.InnerException.ToString(), InquiryFor, munimConfigPath, DataBases, IsWriteLog);
+                helper.WriteLog(" TrackTradeIndiaMart Inner execption " + ex.InnerException?.ToString(), InquiryFor, munimConfigPath, DataBases, IsWriteLog);
                 throw;
             }
         }
@@ -155,7 +155,7 @@ namespace CmServiceTradeIndiaMart.BLL
             catch(Exception ex)
             {
                 helper.WriteLog(" GetBranchSetupData execption " + ex.Message.ToString(), InquiryFor,  munimConfigPath, DataBases, IsWriteLog);
-                helper.WriteLog(" GetBranchSetupData Inner execption " + ex.InnerException.ToString(), InquiryFor, munimConfigPath, DataBases, IsWriteLog);
+                helper.WriteLog(" GetBranchSetupData Inner execption " + ex.InnerException?.ToString(), InquiryFor, munimConfigPath, DataBases, IsWriteLog);
                 throw;
             }
         }
