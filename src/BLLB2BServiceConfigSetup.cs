@@ -719,9 +719,9 @@ namespace CmServiceTradeIndiaMart.BLL
                             Type typBLLGlobalFunction2 = bllGlobal.GetBLLObject("VellaNo.Business.Logic.BLLGlobalFunction", ConnectionString, ref ErrorInfo);
                             try
                             {
-                                typBLLGlobalFunction2.InvokeMember("GetFieldValue", BindingFlags.InvokeMethod, Type.DefaultBinder, "", new object[] { " ISNULL(MAX(APIUniqueId), 0) AS APIUniqueId ",
+                                maxApiUniqueId = Convert.ToInt64(typBLLGlobalFunction2.InvokeMember("GetFieldValue", BindingFlags.InvokeMethod, Type.DefaultBinder, "", new object[] { " ISNULL(MAX(APIUniqueId), 0) AS APIUniqueId ",
                                                                                                                                " SalesInquiryDetails SID INNER JOIN SalesInquiryDetailsUDF SIDU ON SID.SalesInquiryDetailsId = SIDU.SalesInquiryDetailsId ",
-                                                                                                                               " GodownMasterAPIDetailId = " + godownMasterAPIDetailId.ToString() + " AND SIDU.UDF_APIDate_205 = (SELECT MAX(UDF_APIDate_205) FROM SalesInquiryDetailsUDF)",false, ErrorInfo });
+                                                                                                                               " GodownMasterAPIDetailId = " + godownMasterAPIDetailId.ToString() + " AND SIDU.UDF_APIDate_205 = (SELECT MAX(UDF_APIDate_205) FROM SalesInquiryDetailsUDF)",false, ErrorInfo }));
                                 bllGlobal.ReleaseCMRequestSession(ErrorInfo);
                             }
                             catch (Exception ex)
