@@ -49,6 +49,10 @@ namespace CmServiceTradeIndiaMart.BLL
             rp_Global = new RP_Global();
             helper = new Helpers.Helper();
             bllGlobal = new BLLGlobal();
+            if (writeLog.ToUpper() == "N")
+            {
+                IsWriteLog = false;
+            }
         }
 
         #endregion
