@@ -90,7 +90,6 @@ namespace CmServiceTradeIndiaMart.BLL
             {
                 throw;
             }
-            return dt;
         }
 
         public string SetMunimConfigPath()
