@@ -33,10 +33,10 @@ namespace CmServiceTradeIndiaMart.BLL
         public bool TestConnection(string serverName, string userName, string password)
         {
             Thread.Sleep(500);
-            SqlConnection SQLConconection = new SqlConnection("Data Source=" + serverName + ";Initial Catalog=master;User Id=" + userName + ";Pwd=" + password + "");
+            SqlConnection sqlConnection = new SqlConnection("Data Source=" + serverName + ";Initial Catalog=master;User Id=" + userName + ";Pwd=" + password + "");
             try
             {
-                SQLConconection.Open();
+                sqlConnection.Open();
                 return true;
             }
             catch
@@ -45,9 +45,9 @@ namespace CmServiceTradeIndiaMart.BLL
             }
             finally
             {
-                if (SQLConconection.State == System.Data.ConnectionState.Open)
+                if (sqlConnection.State == System.Data.ConnectionState.Open)
                 {
-                    SQLConconection.Close();
+                    sqlConnection.Close();
                 }
             }
         }
@@ -106,12 +106,12 @@ namespace CmServiceTradeIndiaMart.BLL
                 try
                 {
                     using RegistryKey rk = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
-                    using RegistryKey test = rk.OpenSubKey("SOFTWARE\\VB and VBA Program Settings\\Munim");
-                    foreach (string valueName in test.GetValueNames())
+                    using RegistryKey munimKey = rk.OpenSubKey("SOFTWARE\\VB and VBA Program Settings\\Munim");
+                    foreach (string valueName in munimKey.GetValueNames())
                     {
                         if (valueName.Contains("MunimConfiguration"))
                         {
-                            munimConfigPath = test.GetValue(valueName).ToString();
+                            munimConfigPath = munimKey.GetValue(valueName).ToString();
                             helper.WriteLog("Get New Functionality to get local Machine Registry....", "TradeIndiaMart", "E:\\Common Shared\\Munim CFG", "MunimMaster", IsWriteLog);
                             break;
                         }
