@@ -187,19 +187,15 @@ namespace CmServiceTradeIndiaMart.BLL
 
 
             string _strPassword = "";
-            string ServerPath = "";
             try
             {
-                CmServiceTradeIndiaMart.BLL.Helpers.Helper helper = new CmServiceTradeIndiaMart.BLL.Helpers.Helper();
                 xmlDoc.Load(munimConfigPath);
 
                 foreach (XmlNode tempNode in xmlDoc.DocumentElement.ChildNodes)
                 {
-                    ServerPath = string.Empty;
-
                     if (tempNode.Name == "Password")
                     {
-                        _strPassword = helper.ProcessPassword(Convert.ToString(tempNode.InnerText), CmServiceTradeIndiaMart.BLL.Helpers.Helper.CryptograhicMode.Decrypt);
+                        _strPassword = helper.ProcessPassword(tempNode.InnerText, CmServiceTradeIndiaMart.BLL.Helpers.Helper.CryptograhicMode.Decrypt);
 
                         configureData.Add(tempNode.Name, _strPassword);
                     }
@@ -229,9 +225,8 @@ namespace CmServiceTradeIndiaMart.BLL
             {
                 string sessionID = DateTime.Now.ToString("ddMMyyyyHHmmssfff");
                 string munimConfigPath = System.Configuration.ConfigurationManager.AppSettings["MunimCofigurationPath"];
-                string connectionString = conStr;
                 string munimPath = System.Configuration.ConfigurationManager.AppSettings["MunimPath"];
-                return new string[] { sessionID, connectionString, munimConfigPath, munimPath };
+                return new string[] { sessionID, conStr, munimConfigPath, munimPath };
             }
             catch (Exception ex)
             {
