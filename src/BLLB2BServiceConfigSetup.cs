@@ -29,11 +29,11 @@ namespace CmServiceTradeIndiaMart.BLL
         bool IsWriteLog = true;
         BLLGlobal bllGlobal;
         /// <summary>
-        /// Both wait keys must be present and numeric. Convert.ToInt16 throws on the "" that
-        /// Convert.ToString gives for a missing key.
+        /// A missing wait key counts as 0; an empty or non-numeric value makes Convert.ToInt16
+        /// throw.
         /// </summary>
-        Int16 IndiaMartApiCallWaitMinute = Convert.ToInt16(Convert.ToString(ConfigurationManager.AppSettings["IndiaMartApiCallWaitMinute"]));
-        Int16 TreadIndiaApiCallWaitMinute = Convert.ToInt16(Convert.ToString(ConfigurationManager.AppSettings["TreadIndiaApiCallWaitMinute"]));
+        Int16 IndiaMartApiCallWaitMinute = Convert.ToInt16(ConfigurationManager.AppSettings["IndiaMartApiCallWaitMinute"]);
+        Int16 TreadIndiaApiCallWaitMinute = Convert.ToInt16(ConfigurationManager.AppSettings["TreadIndiaApiCallWaitMinute"]);
         /// <summary>
         /// These flags persist for the lifetime of the instance, so one instance reused across runs
         /// keeps waiting before every call once a call has returned data.
@@ -188,7 +188,7 @@ namespace CmServiceTradeIndiaMart.BLL
                 typBLLGodownMasterAPIDetailFieldMapping = bllGlobal.GetBLLObject("VellaNo.Business.Logic.BLLGodownMasterAPIDetailFieldMapping", ConnectionString, ref ErrorInfo);
                 try
                 {
-                    dtAPIDetailFieldMapping = (DataTable)typBLLGodownMasterAPIDetailFieldMapping.InvokeMember("Get", BindingFlags.InvokeMethod, Type.DefaultBinder, "", new object[] { Convert.ToDecimal(godownMasterAPIDetailId), branchGodownMasterId, ErrorInfo });
+                    dtAPIDetailFieldMapping = (DataTable)typBLLGodownMasterAPIDetailFieldMapping.InvokeMember("Get", BindingFlags.InvokeMethod, Type.DefaultBinder, "", new object[] { godownMasterAPIDetailId, branchGodownMasterId, ErrorInfo });
                     bllGlobal.ReleaseCMRequestSession(ErrorInfo);
                 }
                 catch (Exception ex)
@@ -273,7 +273,7 @@ namespace CmServiceTradeIndiaMart.BLL
 
                                 if (System.Configuration.ConfigurationManager.AppSettings.AllKeys.Contains("IndiaMartDaysAdd"))
                                 {
-                                    IndiaMartLastDate = Convert.ToDouble(Convert.ToString(ConfigurationManager.AppSettings["IndiaMartDaysAdd"]));
+                                    IndiaMartLastDate = Convert.ToDouble(ConfigurationManager.AppSettings["IndiaMartDaysAdd"]);
                                     helper.WriteLog(" Read Config setting IndiaMartDaysAdd : " + IndiaMartLastDate.ToString(), InquiryFor, munimConfigPath, DataBases, IsWriteLog);
                                 }
 
@@ -402,7 +402,7 @@ namespace CmServiceTradeIndiaMart.BLL
                             int treadIndiaLastDate = 0;
                             if (System.Configuration.ConfigurationManager.AppSettings.AllKeys.Contains("TreadIndiaDaysAdd"))
                             {
-                                treadIndiaLastDate = Convert.ToInt32(Convert.ToString(ConfigurationManager.AppSettings["TreadIndiaDaysAdd"]));
+                                treadIndiaLastDate = Convert.ToInt32(ConfigurationManager.AppSettings["TreadIndiaDaysAdd"]);
                                 helper.WriteLog(" Read Config setting IndiaMartDaysAdd : " + treadIndiaLastDate.ToString(), InquiryFor, munimConfigPath, DataBases, IsWriteLog);
                             }
 

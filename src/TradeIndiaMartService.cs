@@ -20,7 +20,7 @@ namespace CmServiceTradeIndiaMart
         static readonly TimeSpan CycleInterval = TimeSpan.FromMinutes(5);
         static readonly string[] InquiryFors = { "IndiaMart", "TradeIndia" };
         Helper helper = new Helper();
-        bool IsWriteLog = Convert.ToString(ConfigurationManager.AppSettings["WriteLog"]).ToUpper() != "N";
+        bool IsWriteLog = ConfigurationManager.AppSettings["WriteLog"].ToUpper() != "N";
         // One instance of each for the service's life: the second-request flags last across cycles.
         BLLGlobal bllGlobal;
         BLLB2BServiceConfigSetup bllB2BServiceConfigSetup;
