@@ -836,11 +836,11 @@ namespace CmServiceTradeIndiaMart.BLL
                             // The third table of the returned DataSet is read as the detail UDF
                             // column list with FieldName and FieldType. The call must return at
                             // least three tables.
-                            DataTable dtBillBookingDetailUDF = dsGridUDF.Tables[2];
+                            DataTable dtSalesInquiryDetailUDF = dsGridUDF.Tables[2];
 
-                            if (dtBillBookingDetailUDF != null && dtBillBookingDetailUDF.Rows.Count > 0)
+                            if (dtSalesInquiryDetailUDF != null && dtSalesInquiryDetailUDF.Rows.Count > 0)
                             {
-                                foreach (DataRow dr in dtBillBookingDetailUDF.Rows)
+                                foreach (DataRow dr in dtSalesInquiryDetailUDF.Rows)
                                 {
                                     // A FieldType not listed below leaves the column with
                                     // DataColumn's default type, which is String.
