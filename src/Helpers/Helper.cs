@@ -11,7 +11,7 @@ namespace CmServiceTradeIndiaMart.BLL.Helpers
     {
         private string ErrorLogIntimation = "ErrorLogIntimation";
         private string Intimation = "Intimation";
-        private string ErrorLogBankAPI = "TradeIndiaMart";
+        private string ErrorLogTradeIndiaMart = "TradeIndiaMart";
         public enum CryptograhicMode
         {
             Decrypt = 0,
@@ -26,7 +26,7 @@ namespace CmServiceTradeIndiaMart.BLL.Helpers
                 if (IsWriteLog)
                 {
                     string directory = munimConfigPath;
-                    directory = munimConfigPath + @"\" + Intimation + @"\" + ErrorLogBankAPI + @"\" + DatabaseName;
+                    directory = munimConfigPath + @"\" + Intimation + @"\" + ErrorLogTradeIndiaMart + @"\" + DatabaseName;
                     if (!string.IsNullOrEmpty(folderName))
                     {
                         directory = Path.Combine(directory, folderName);
